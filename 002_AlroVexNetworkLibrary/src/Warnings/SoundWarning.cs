@@ -1,0 +1,13 @@
+using AlroVex.CommonLibrary;
+
+namespace AlroVex.NetworkLibrary.Warnings{
+  public class SoundWarning : BaseWarning{
+    /// <summary>
+    /// SoundFileName starts empty rather than null.
+    /// </summary>
+    public SoundWarning():base() {
+      this.SoundFileName = "";
+    }
+    public string         SoundFileName   { get; set; }
+  }
+}
