@@ -284,4 +284,12 @@ namespace AlroVex.NetworkLibrary.Designer {
 
     }; // NetworkTester
 
+    /// <summary>
+    /// The states SetState takes, under the names the testers use.
+    /// </summary>
+    public static class TesterState {
+	public const int OK    = NetworkTester.STATUS_OK;
+	public const int Error = NetworkTester.STATUS_ERROR;
+    };
+
 }; // namespace AlroVex.NetworkLibrary.Designer

@@ -1,4 +1,3 @@
-using AlroVex.CommonLibrary;
 using AlroVex.NetworkLibrary;
 
 namespace AlroVex.NetworkLibrary.Warnings{

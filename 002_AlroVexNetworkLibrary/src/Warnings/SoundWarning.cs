@@ -1,4 +1,3 @@
-using AlroVex.CommonLibrary;
 
 namespace AlroVex.NetworkLibrary.Warnings{
   public class SoundWarning : BaseWarning{

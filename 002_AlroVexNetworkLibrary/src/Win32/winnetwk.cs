@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using AlroVex.CommonLibrary;
 
 namespace AlroVex.NetworkLibrary.Win32 {
   public class winnetwk {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Win32;
-using AlroVex.NetworkLibrary.Designer.Forms;
 using AlroVex.NetworkLibrary.Designer.Common;
 
 namespace AlroVex.NetworkLibrary.Designer.Common

@@ -5,18 +5,6 @@ using AlroVex.NetworkLibrary.Designer.Common;
 namespace AlroVex.NetworkLibrary.Designer.Processors
 {
     /// <summary>
-    /// The order must stay in step with the ids in CreateProcessorByID and with
-    /// MessageProcessorsNames, which is indexed the same way.
-    /// </summary>
-    public enum MessageProcessors
-    {
-        SoundAlarm,
-        LogFileWriter,
-        EmailSender,
-        MsnSender
-    }
-
-    /// <summary>
     /// HookMessages is saved as this enum's integer value, so reordering the members changes what
     /// existing design files mean.
     /// </summary>

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Media;
-using AlroVex.NetworkLibrary.Designer.Forms;
 using AlroVex.NetworkLibrary.Designer.Common;
 
 namespace AlroVex.NetworkLibrary.Designer.Processors
