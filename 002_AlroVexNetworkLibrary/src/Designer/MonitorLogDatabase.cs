@@ -22,6 +22,7 @@ namespace AlroVex.NetworkLibrary.Designer
             // seeded by copying the empty file shipped beside the executable.
             if (!File.Exists(appDataPath + "\\SelsaVia Software Labs\\MonitoringLog.sdf"))
             {
+                Directory.CreateDirectory(appDataPath + "\\SelsaVia Software Labs");
                 File.Copy(AppDomain.CurrentDomain.BaseDirectory + "\\MonitoringLog.sdf", appDataPath + "\\SelsaVia Software Labs\\MonitoringLog.sdf");
             }
 
