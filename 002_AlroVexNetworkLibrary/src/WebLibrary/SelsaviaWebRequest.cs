@@ -1,0 +1,19 @@
+using System.Net;
+
+namespace AlroVex.WebLibrary.Classes
+{
+    /// <summary>
+    /// Creates the web requests that the testers send.
+    /// </summary>
+    public class SelsaviaWebRequest
+    {
+        /// <summary>
+        /// A request for the URL, of the kind its scheme takes (HttpWebRequest for http and https);
+        /// a text that is no absolute URL throws UriFormatException.
+        /// </summary>
+        public static WebRequest CreateSelsaViaRequest(string url)
+        {
+            return WebRequest.Create(url);
+        }
+    }
+}
