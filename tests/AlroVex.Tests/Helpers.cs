@@ -69,7 +69,8 @@ namespace AlroVex.Tests
                 Action<Form> step = queue.Dequeue();
                 if (queue.Count == 0)
                     timer.Dispose();
-                step(form);
+                // Run after the tick, so a step that opens another modal box lets the timer go on.
+                form.BeginInvoke(step, form);
             };
             timer.Start();
         }
