@@ -15,6 +15,12 @@ namespace System.Data.SqlServerCe
         internal readonly SqliteConnection Inner;
         private readonly string file;
 
+        static SqlCeConnection()
+        {
+            // Bound to each connection as it opens.
+            SqliteFunction.RegisterFunction(typeof(GetDateFunction));
+        }
+
         public SqlCeConnection(string connectionString)
         {
             file = SqlCeEngine.DataSource(connectionString);
@@ -43,11 +49,6 @@ namespace System.Data.SqlServerCe
         private static readonly Regex top = new Regex(@"^(\s*SELECT\s+)TOP\s+(\S+)\s+(.*)$",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private readonly SqliteCommand inner;
-
-        static SqlCeCommand()
-        {
-            SqliteFunction.RegisterFunction(typeof(GetDateFunction));
-        }
 
         public SqlCeCommand(string commandText, SqlCeConnection connection)
         {

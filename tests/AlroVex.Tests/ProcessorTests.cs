@@ -25,16 +25,21 @@ namespace AlroVex.Tests
             NetworkItem item = Host(host);
             processor.NetworkItem = item;
             item.MessageProcessors.Add(processor);
+            // The item raises StateChanged once its processors have run.
+            int changes = 0;
+            item.StateChanged += delegate { changes++; };
             int port = ClosedPort();
             PortNetworkTester tester = new PortNetworkTester(item) { Port = port };
             tester.Execute();
-            WaitFor(() => tester.State == NetworkTester.STATUS_ERROR);
+            WaitFor(() => changes == 1);
+            Assert.Equal(NetworkTester.STATUS_ERROR, tester.State);
             if (afterDown != null)
                 afterDown();
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             tester.Execute();
-            WaitFor(() => tester.State == NetworkTester.STATUS_OK);
+            WaitFor(() => changes == 2);
+            Assert.Equal(NetworkTester.STATUS_OK, tester.State);
             listener.Stop();
             return host;
         }
@@ -42,8 +47,8 @@ namespace AlroVex.Tests
         [Fact]
         public void LogProcessorWritesEachStateToTheEventLog()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "eventlog-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + dir);
+            // Mono keeps the event log as files in the folder that .ci/run names.
+            string dir = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE").Substring("local:".Length);
             string host = DownAndUp(new LogMessageProcessor { DeadMessage = "%COMPUTERNAME% (%COMPUTERADDRESS%) is down" });
 
             string[] entries = Directory.GetFiles(dir, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray();
@@ -60,9 +65,10 @@ namespace AlroVex.Tests
             string host = DownAndUp(processor);
 
             string log = Environment.GetEnvironmentVariable("SMTP_LOG");
+            // The two state changes send from their own threads, so either mail may come first.
+            WaitFor(() => File.ReadAllText(log).Contains("Subject: " + host + " down"));
             WaitFor(() => File.ReadAllText(log).Contains("The host " + host + " has got alive at "));
             string received = File.ReadAllText(log);
-            Assert.Contains("Subject: " + host + " down", received);
             Assert.Contains("The host " + host + " has got down at " + DateTime.Now.ToLongDateString(), received);
             Assert.Contains("CarefulObserver@sender.example", received);
         }
