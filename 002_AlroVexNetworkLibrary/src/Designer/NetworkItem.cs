@@ -373,6 +373,10 @@ namespace AlroVex.NetworkLibrary.Designer
                 Group = xmlIn.GetAttribute("Group");
                 Enabled = CommonHelper.StrToBoolDef(xmlIn.GetAttribute("Enabled"), true);
 
+                // An item with no testers and no processors is saved as an empty element, which
+                // has no end tag to read up to.
+                if (xmlIn.IsEmptyElement) return;
+
                 //readin through subnodes
                 do //search for needed tags
                 {

@@ -193,6 +193,8 @@ namespace AlroVex.NetworkLibrary.Designer.Common
             if (reader.Name != "SelsaViaNetworkMap")
                 throw (new System.ArgumentException("Incorrect file format."));
             string Version = reader.GetAttribute(0);
+            // A map with no items is saved as an empty root element, which has nothing to read.
+            if (!reader.IsEmptyElement)
             do
             {
                 if (!reader.Read())
