@@ -87,6 +87,12 @@ namespace AlroVex.Tests
 
             Assert.DoesNotContain(recipient, deliveredWhenDown);
             Assert.StartsWith("monitor@example.test -> " + recipient + ": The host " + host + " has got alive at ", File.ReadAllText(file));
+
+            // Last, since the test's handlers stay on the shared messenger.
+            string said = null;
+            WhenShown(box => { said = MessageText(box); box.Close(); });
+            new MsnMessageProcessor().TestAccount("tester@example.test", "secret");
+            Assert.Equal("Authentication passed.", said);
         }
 
         [Fact]
