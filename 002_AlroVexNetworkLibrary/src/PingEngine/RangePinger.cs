@@ -28,7 +28,6 @@ namespace AlroVex.NetworkLibrary.PingEngine
         private const int PING_TIMEOUT = 1000;
 
         private Form form;
-        private Thread thread;
         private volatile bool aborted;
         private List<IPAddress> foundedAddresses = new List<IPAddress>();
 
@@ -56,9 +55,7 @@ namespace AlroVex.NetworkLibrary.PingEngine
             Abort();
             aborted = false;
             foundedAddresses.Clear();
-            thread = new Thread(Scan);
-            thread.IsBackground = true;
-            thread.Start();
+            new Thread(Scan) { IsBackground = true }.Start();
         }
 
         /// <summary>

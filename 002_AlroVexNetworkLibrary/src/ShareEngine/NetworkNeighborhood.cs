@@ -45,7 +45,6 @@ namespace AlroVex.NetworkLibrary.ShareEngine
         private const int BUFFER_SIZE = 16384;
 
         private Form form;
-        private Thread thread;
         private volatile bool aborted;
         private List<NetworkNeighborhoodItem> foundedList = new List<NetworkNeighborhoodItem>();
 
@@ -67,9 +66,7 @@ namespace AlroVex.NetworkLibrary.ShareEngine
             Abort();
             aborted = false;
             foundedList.Clear();
-            thread = new Thread(Scan);
-            thread.IsBackground = true;
-            thread.Start();
+            new Thread(Scan) { IsBackground = true }.Start();
         }
 
         /// <summary>
