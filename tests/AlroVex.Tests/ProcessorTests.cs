@@ -115,15 +115,18 @@ namespace AlroVex.Tests
 
         /// <summary>
         /// Opens the processor's dialog, checks that it shows the processor's texts, types new
-        /// ones into its text boxes, unhooks the dead message and saves with OK.
+        /// ones into its text boxes, unhooks the dead message and saves with OK; its OK and Cancel
+        /// buttons lie inside the window.
         /// </summary>
         static void EditTexts(MessageProcessor processor, string[] shownTexts)
         {
             processor.Name = "before";
             processor.HookMessages = ProcessMessages.All;
             string[] shown = null;
+            int buttonsInside = 0;
             WhenShown(form =>
             {
+                buttonsInside = All(form).OfType<Button>().Count(b => (b.Text == "OK" || b.Text == "Cancel") && form.ClientRectangle.Contains(b.Bounds));
                 TextBox[] boxes = All(form).OfType<TextBox>().ToArray();
                 shown = boxes.Select(b => b.Text).ToArray();
                 for (int i = 0; i < boxes.Length; i++)
@@ -133,6 +136,7 @@ namespace AlroVex.Tests
             });
             Assert.True(processor.ShowEditDialogBox());
             Assert.Equal(new[] { "before" }.Concat(shownTexts), shown);
+            Assert.Equal(2, buttonsInside);
             Assert.Equal("text 0", processor.Name);
             Assert.Equal(ProcessMessages.HostAppear, processor.HookMessages);
         }

@@ -170,8 +170,6 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             // MessageProcessorForm
             // 
             this.AcceptButton = this.okButton;
-            this.AutoScaleDimensions = new SizeF(6F, 13F);
-            this.AutoScaleMode = AutoScaleMode.Font;
             this.CancelButton = this.cancelButton;
             this.ClientSize = new Size(352, 270);
             this.Controls.Add(this.nameLabel);
