@@ -48,6 +48,16 @@ namespace AlroVex.Tests
         }
 
         [Fact]
+        public void AnErrorKeepsItsDescriptionOnTheNextTest()
+        {
+            PortNetworkTester tester = new PortNetworkTester(Host("port-again")) { Port = ClosedPort() };
+            ExecuteAndWait(tester);
+            tester.Execute();
+            Thread.Sleep(500);
+            Assert.Equal("Port is closed", tester.NetworkItem.GetFirstErrorDescription());
+        }
+
+        [Fact]
         public void HttpTesterWantsStatus200()
         {
             int port = ClosedPort();

@@ -64,8 +64,7 @@ namespace AlroVex.NetworkLibrary.Designer {
 	//----------------------------------------
 
         public virtual void Execute() {
-		// Overrides run the real test; this base clears the description and stamps local time.
-		StatusDesc = "";
+		// Overrides run the real test; this base stamps local time.
 		LastTestDate = DateTime.Now;
 	}
 
