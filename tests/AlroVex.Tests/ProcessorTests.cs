@@ -57,6 +57,16 @@ namespace AlroVex.Tests
         }
 
         [Fact]
+        public void AProcessorActsOnlyOnTheChangesItHooks()
+        {
+            string dir = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE").Substring("local:".Length);
+            string host = DownAndUp(new LogMessageProcessor { HookMessages = ProcessMessages.HostDisappear });
+
+            string[] entries = Directory.GetFiles(dir, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText).Where(e => e.Contains(host)).ToArray();
+            Assert.Contains("EntryType: 1\n", Assert.Single(entries));
+        }
+
+        [Fact]
         public void EmailProcessorSendsThroughTheSmtpServer()
         {
             MonitoringProperties.SmtpServer.SmtpHost = "127.0.0.1";

@@ -451,7 +451,12 @@ namespace AlroVex.NetworkLibrary.Designer
         {
             //let's notify all observers about a changed state
             foreach (MessageProcessor proc in messageProcessors)
-                if (tester.State == 0) proc.ProcessMessage(MessageKind.Alive); else proc.ProcessMessage(MessageKind.Dead);
+            {
+                // Each processor acts only on the changes it hooks.
+                MessageKind kind = tester.State == 0 ? MessageKind.Alive : MessageKind.Dead;
+                ProcessMessages hook = kind == MessageKind.Alive ? ProcessMessages.HostAppear : ProcessMessages.HostDisappear;
+                if (proc.HookMessages == hook || proc.HookMessages == ProcessMessages.All) proc.ProcessMessage(kind);
+            }
             
             //inform a parent class
             if (StateChanged != null) StateChanged(this, new NetworkTesterEventArgs(tester));
