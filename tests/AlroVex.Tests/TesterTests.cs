@@ -72,7 +72,7 @@ namespace AlroVex.Tests
                     HttpListenerContext context;
                     try { context = server.GetContext(); } catch (HttpListenerException) { return; }
                     method = context.Request.HttpMethod;
-                    context.Response.StatusCode = context.Request.Url.AbsolutePath == "/ok" ? 200 : 404;
+                    context.Response.StatusCode = context.Request.Url.AbsolutePath == "/missing" ? 404 : 200;
                     context.Response.Close();
                 }
             }) { IsBackground = true }.Start();
@@ -81,11 +81,17 @@ namespace AlroVex.Tests
             ok.Execute();
             HttpNetworkTester missing = new HttpNetworkTester(Host("http-missing")) { Url = "http://127.0.0.1:" + port + "/missing" };
             missing.Execute();
+            // With no URL, the item's NetName is requested over http://.
+            NetworkItem named = Host("http-netname");
+            named.NetName = "127.0.0.1:" + port;
+            HttpNetworkTester byName = new HttpNetworkTester(named);
+            byName.Execute();
             server.Stop();
 
             Assert.Equal("HEAD", method);
             Assert.Equal(NetworkTester.STATUS_OK, ok.State);
             Assert.Equal(NetworkTester.STATUS_ERROR, missing.State);
+            Assert.Equal(NetworkTester.STATUS_OK, byName.State);
             Assert.Contains("404", missing.StatusDesc);
         }
 

@@ -9,11 +9,12 @@ namespace AlroVex.WebLibrary.Classes
     {
         /// <summary>
         /// A request for the URL, of the kind its scheme takes (HttpWebRequest for http and https);
-        /// a text that is no absolute URL throws UriFormatException.
+        /// a URL without a scheme, such as a host name, is requested over http://, and an empty
+        /// one throws UriFormatException.
         /// </summary>
         public static WebRequest CreateSelsaViaRequest(string url)
         {
-            return WebRequest.Create(url);
+            return WebRequest.Create(url.Contains("://") ? url : "http://" + url);
         }
     }
 }
