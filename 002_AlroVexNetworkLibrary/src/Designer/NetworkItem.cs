@@ -450,13 +450,11 @@ namespace AlroVex.NetworkLibrary.Designer
         public void NetworkTesterStateChanged(NetworkTester tester)
         {
             //let's notify all observers about a changed state
+            // Each processor acts only on the changes it hooks.
+            MessageKind kind = tester.State == 0 ? MessageKind.Alive : MessageKind.Dead;
+            ProcessMessages hook = kind == MessageKind.Alive ? ProcessMessages.HostAppear : ProcessMessages.HostDisappear;
             foreach (MessageProcessor proc in messageProcessors)
-            {
-                // Each processor acts only on the changes it hooks.
-                MessageKind kind = tester.State == 0 ? MessageKind.Alive : MessageKind.Dead;
-                ProcessMessages hook = kind == MessageKind.Alive ? ProcessMessages.HostAppear : ProcessMessages.HostDisappear;
                 if (proc.HookMessages == hook || proc.HookMessages == ProcessMessages.All) proc.ProcessMessage(kind);
-            }
             
             //inform a parent class
             if (StateChanged != null) StateChanged(this, new NetworkTesterEventArgs(tester));
