@@ -162,8 +162,10 @@ namespace AlroVex.DBTools
 		public void ProcessInfoMessages(object sender, SqlInfoMessageEventArgs args)
 		{
 			// Counts every info message event, not every parsed sample, so one query can raise it
-			// more than once.
-			totalcount++;
+			// more than once. Workers raise it on their own threads, so the count and the list
+			// change under one lock.
+			lock (queryStatistic)
+				totalcount++;
 			foreach (SqlError error in args.Errors)
 			{
 				MatchCollection matches = readsRegex.Matches(error.Message);
@@ -174,7 +176,8 @@ namespace AlroVex.DBTools
 					QueryInfo info = new QueryInfo(QueryInfo.InfoType.Reads);
 					info.ScanCount = Convert.ToInt32(matches[0].Groups[1].Captures[0].Value);
 					info.LogicalReads = Convert.ToInt32(matches[0].Groups[3].Captures[0].Value);
-					queryStatistic.Add(info);
+					lock (queryStatistic)
+						queryStatistic.Add(info);
 				}
 				else
 				{
@@ -184,7 +187,8 @@ namespace AlroVex.DBTools
 						QueryInfo info = new QueryInfo(QueryInfo.InfoType.Time);
 						info.CpuTime = Convert.ToInt32(matches[0].Groups[1].Captures[0].Value);
 						info.ElapsedTime = Convert.ToInt32(matches[0].Groups[2].Captures[0].Value);
-						queryStatistic.Add(info);
+						lock (queryStatistic)
+							queryStatistic.Add(info);
 					}
 				}
 			}
@@ -360,11 +364,14 @@ namespace AlroVex.DBTools
 				{
 					if (e.Message != "")
 					{
-						MessageBox.Show(e.Message);
+						// Workers show their messages one at a time.
+						lock (stressObject)
+							MessageBox.Show(e.Message);
 						Canceled = true;
 					}
 					// A worker that never connects still adds its share to TotalCount.
-					stressObject.TotalCount += iterations;
+					lock (stressObject.QueryStatistic)
+						stressObject.TotalCount += iterations;
 					return;
 				}
 				break;
@@ -376,22 +383,35 @@ namespace AlroVex.DBTools
 			for (int i = 0; i < iterations; i++)
 			{
 				if (Canceled)
-					return;
+					break;
 				try
 				{
-					SqlDataReader reader = command.ExecuteReader();
-					// Every row of every result set is read, because the statistics messages for
-					// later statements come only as the reader moves through them.
-					do
+					using (SqlDataReader reader = command.ExecuteReader())
 					{
-						while (reader.Read())
+						// Every row of every result set is read, because the statistics messages
+						// for later statements come only as the reader moves through them.
+						do
 						{
-						}
-					} while (reader.NextResult());
-					reader.Close();
+							while (reader.Read())
+							{
+							}
+						} while (reader.NextResult());
+						reader.Close();
+					}
 				}
-				catch
+				catch (Exception e)
 				{
+					// A failed query ends this worker as a failed connection does, and the
+					// iterations it leaves still add their share to TotalCount; an error while the
+					// test is canceled is not shown.
+					if (!Canceled)
+					{
+						lock (stressObject)
+							MessageBox.Show(e.Message);
+						Canceled = true;
+						lock (stressObject.QueryStatistic)
+							stressObject.TotalCount += iterations - i;
+					}
 				}
 			}
 

@@ -2,10 +2,13 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using AlroVex.DBTools;
 using Mono.Data.Sqlite;
 using Xunit;
+using static AlroVex.Tests.Helpers;
 
 namespace AlroVex.Tests
 {
@@ -98,6 +101,30 @@ namespace AlroVex.Tests
             Assert.True(largeMin.LogicalReads > smallMax.LogicalReads, largeMin.LogicalReads + " <= " + smallMax.LogicalReads);
             Assert.True(largeAverage.ElapsedTime >= largeMin.ElapsedTime && largeAverage.ElapsedTime > 0);
             Assert.Contains(large.QueryStatistic, info => info != null && info.Kind == QueryInfo.InfoType.Time);
+        }
+
+        [Fact]
+        public void EveryStatisticsMessageOfConcurrentWorkersIsKept()
+        {
+            SqlStress stress = Stress("SELECT * FROM small", 8, 40);
+            RunToEnd(stress);
+
+            // The stand-in sends one IO and one TIME message for each query.
+            Assert.Equal(2 * 8 * 40, stress.TotalCount);
+            Assert.Equal(2 * 8 * 40, stress.QueryStatistic.Count(info => info != null));
+        }
+
+        [Fact]
+        public void AFailingQueryIsShownAndEndsTheRun()
+        {
+            SqlStress stress = Stress("SELEC * FROM small", 2, 3);
+            string[] texts = new string[2];
+            WhenShown(box => { texts[0] = MessageText(box); Click(box, "OK"); },
+                box => { texts[1] = MessageText(box); Click(box, "OK"); });
+            RunToEnd(stress);
+
+            Assert.All(texts, text => Assert.Contains("SELEC", text));
+            Assert.Equal(2 * 3, stress.TotalCount);
         }
 
         [Fact]
