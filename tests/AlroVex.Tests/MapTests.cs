@@ -113,6 +113,14 @@ namespace AlroVex.Tests
             Assert.Equal("", project.Filename);
             project.OpenProject(file);
             Assert.Equal(new[] { "a", "added" }, project.NetItems.Select(i => i.Name));
+
+            // A map with no name yet: Yes opens the save dialog, and cancelling it keeps the map.
+            ProjectData unnamed = new ProjectData();
+            unnamed.NetItems.Add(Host("unsaved"));
+            unnamed.Modified = true;
+            WhenShown(box => Click(box, "Yes"), dialog => Click(dialog, "Cancel"));
+            Assert.Equal(DialogResult.Cancel, unnamed.CloseProject());
+            Assert.Equal("unsaved", unnamed.NetItems.Single().Name);
         }
 
         [Fact]

@@ -93,16 +93,25 @@ namespace AlroVex.Tests
             string recipient = Guid.NewGuid().ToString("N") + "@example.test";
             string deliveredWhenDown = null;
 
-            string host = DownAndUp(new MsnMessageProcessor { MsnAccountTo = recipient }, () => deliveredWhenDown = File.ReadAllText(file));
-
-            Assert.DoesNotContain(recipient, deliveredWhenDown);
-            Assert.StartsWith("monitor@example.test -> " + recipient + ": The host " + host + " has got alive at ", File.ReadAllText(file));
-
-            // Last, since the test's handlers stay on the shared messenger.
+            // An account test first: its sign-in alone reports and disconnects.
             string said = null;
             WhenShown(box => { said = MessageText(box); box.Close(); });
             new MsnMessageProcessor().TestAccount("tester@example.test", "secret");
             Assert.Equal("Authentication passed.", said);
+
+            MSNPSharp.Messenger messenger = (MSNPSharp.Messenger)typeof(MsnMessageProcessor).GetField("messenger", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            int conversations = 0;
+            messenger.ConversationCreated += delegate { conversations++; };
+            // The account changes after the host goes down, so the second alert signs in again.
+            string host = DownAndUp(new MsnMessageProcessor { MsnAccountTo = recipient }, () =>
+            {
+                deliveredWhenDown = File.ReadAllText(file);
+                MonitoringProperties.MsnServer.AccountName = "other@example.test";
+            });
+
+            Assert.DoesNotContain(recipient, deliveredWhenDown);
+            Assert.StartsWith("other@example.test -> " + recipient + ": The host " + host + " has got alive at ", File.ReadAllText(file));
+            Assert.Equal(2, conversations);
         }
 
         [Fact]

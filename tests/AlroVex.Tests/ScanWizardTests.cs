@@ -116,6 +116,11 @@ namespace AlroVex.Tests
             }
             Assert.Equal(0, pages.SelectedPage);
             Assert.Empty(wizard.FoundedItems);
+
+            // A finish below the start scans nothing.
+            ScanRange("127.0.0.3", "127.0.0.1");
+            WaitFor(() => pages.SelectedPage == 2);
+            Assert.Empty(wizard.FoundedItems);
         }
     }
 }

@@ -112,6 +112,18 @@ namespace AlroVex.Tests
             Thread.Sleep(1500);
             Assert.Equal(stopped, tests);
             Assert.Equal(NetworkTester.STATUS_OK, tester.State);
+
+            // Unticking Enabled in the edit dialog stops an active tester; ticking it starts it again.
+            tester.Start();
+            WhenShown(form => { ((NetworkTesterForm)form).TesterEnabled = false; Click(form, "OK"); });
+            tester.ShowEditDialog();
+            Thread.Sleep(1500);
+            int disabled = tests;
+            Thread.Sleep(1500);
+            Assert.Equal(disabled, tests);
+            tester.Enabled = true;
+            WaitFor(() => tests >= disabled + 2, 5000);
+            tester.Stop();
         }
 
         [Fact]

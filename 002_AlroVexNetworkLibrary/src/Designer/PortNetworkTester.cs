@@ -49,8 +49,9 @@ namespace AlroVex.NetworkLibrary.Designer
 
                 args.RemoteEndPoint = new IPEndPoint(ip, Port);
                 // The outcome is reported in OnSocketCompleted, which receives the socket as its
-                // sender.
-                socket.ConnectAsync(args);                
+                // sender; a connect that completes at once raises no Completed, so it is called here.
+                if (!socket.ConnectAsync(args))
+                    OnSocketCompleted(socket, args);
             }
 		}
 

@@ -221,9 +221,9 @@ namespace AlroVex.NetworkLibrary.Designer
 		{
 			byte[] startBytes = startAddress.GetAddressBytes();
 			byte[] finishBytes = finishAddress.GetAddressBytes();
-			int len = Math.Min(finishBytes.Length, finishBytes.Length) - 1;
-			//two last bytes
-			progressBar.Maximum = (finishBytes[len - 1] - startBytes[len - 1]) * 256 + finishBytes[len] - startBytes[len];
+			int len = Math.Min(startBytes.Length, finishBytes.Length) - 1;
+			//two last bytes; a finish below the start scans nothing, and the bar takes no negative maximum
+			progressBar.Maximum = Math.Max(0, (finishBytes[len - 1] - startBytes[len - 1]) * 256 + finishBytes[len] - startBytes[len]);
 		}
 
 		#region Designer

@@ -132,7 +132,10 @@ namespace AlroVex.NetworkLibrary.Designer {
 
         bool enabled = true;
 
-        public bool Enabled { get { return enabled; } set { enabled = value; } }
+        /// <summary>
+        /// Like Interval, restarts the timer only on a real change, and only while active.
+        /// </summary>
+        public bool Enabled { get { return enabled; } set { if (enabled == value) return; enabled = value; Restart(); } }
 
 
 	//----------------------------------------

@@ -40,7 +40,7 @@ namespace AlroVex.NetworkLibrary.Win32
         RESOURCETYPE_ANY = 0x00000000,
         RESOURCETYPE_DISK = 0x00000001,
         RESOURCETYPE_PRINT = 0x00000002,
-        RESOURCETYPE_RESERVED = 0x00000003
+        RESOURCETYPE_RESERVED = 0x00000008
     }
 
     /// <summary>

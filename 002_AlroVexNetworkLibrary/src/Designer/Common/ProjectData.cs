@@ -118,7 +118,10 @@ namespace AlroVex.NetworkLibrary.Designer.Common
                 {
                     case DialogResult.Yes:
                         {
-                            SaveProject();
+                            // A save whose dialog was cancelled keeps the project open, as Cancel
+                            // does.
+                            if (!SaveProject())
+                                return DialogResult.Cancel;
                             break;
                         }
                     case DialogResult.Cancel:
@@ -132,8 +135,6 @@ namespace AlroVex.NetworkLibrary.Designer.Common
                 }
             }
 
-            // The project is cleared even when saving after Yes returned false because the dialog
-            // was cancelled.
             ClearProject();
 
             if (FileSaved != null)
@@ -227,8 +228,8 @@ namespace AlroVex.NetworkLibrary.Designer.Common
                     int Item1 = CommonHelper.StrToIntDef(reader.GetAttribute("Item1"), netItems.Count + 1);
                     int Item2 = CommonHelper.StrToIntDef(reader.GetAttribute("Item2"), netItems.Count + 1);
                     // Links can only point at items read earlier in the file; an index of an item
-                    // that comes later, or a negative index, fails here or throws.
-                    if (Item1 < netItems.Count && Item2 < netItems.Count)
+                    // that comes later, or the -1 saved for an endpoint not in the list, fails here.
+                    if (Item1 >= 0 && Item2 >= 0 && Item1 < netItems.Count && Item2 < netItems.Count)
                         netLinks.Add(new NetworkLink(netItems[Item1], netItems[Item2]));
                 }
             }

@@ -43,15 +43,22 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             if (messenger.Connected)
                 messenger.Disconnect();
 
+            // Nothing connects without both, so no handler is attached that a later alert's
+            // sign-in would run.
+            if (name == "" || password == "") return;
+            // Each handler is taken off before it is attached, so this processor holds at most
+            // one of each on the shared messenger.
+            ((SocketMessageProcessor)messenger.NameserverProcessor).ConnectionEstablished -= new EventHandler<EventArgs>(NameserverProcessor_ConnectionEstablished);
             ((SocketMessageProcessor)messenger.NameserverProcessor).ConnectionEstablished += new EventHandler<EventArgs>(NameserverProcessor_ConnectionEstablished);
+            messenger.Nameserver.SignedIn -= new EventHandler<EventArgs>(Nameserver_TestSignedIn);
             messenger.Nameserver.SignedIn += new EventHandler<EventArgs>(Nameserver_TestSignedIn);
+            messenger.Nameserver.SignedOff -= new EventHandler<SignedOffEventArgs>(Nameserver_SignedOff);
             messenger.Nameserver.SignedOff += new EventHandler<SignedOffEventArgs>(Nameserver_SignedOff);
+            messenger.ConversationCreated -= new EventHandler<ConversationCreatedEventArgs>(messenger_ConversationCreated);
             messenger.ConversationCreated += new EventHandler<ConversationCreatedEventArgs>(messenger_ConversationCreated);
+            messenger.Nameserver.AuthenticationError -= new EventHandler<ExceptionEventArgs>(Nameserver_AuthenticationError);
             messenger.Nameserver.AuthenticationError += new EventHandler<ExceptionEventArgs>(Nameserver_AuthenticationError);
 
-            // The handlers are attached before this check, so they stay attached even when nothing
-            // connects.
-            if (name == "" || password == "") return;
             messenger.Credentials = new MSNPSharp.Credentials(name, password);
             messenger.Connect();
         }
@@ -79,10 +86,15 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
                 CheckCurrectConnection(MonitoringProperties.MsnServer.AccountName, MonitoringProperties.MsnServer.Password);
                 if (!messenger.Connected)
                 {
+                    // As in TestAccount, each handler is attached once however often this signs in.
+                    ((SocketMessageProcessor)messenger.NameserverProcessor).ConnectionEstablished -= new EventHandler<EventArgs>(NameserverProcessor_ConnectionEstablished);
                     ((SocketMessageProcessor)messenger.NameserverProcessor).ConnectionEstablished += new EventHandler<EventArgs>(NameserverProcessor_ConnectionEstablished);
                     // While not connected, sending waits until Nameserver_SignedIn.
+                    messenger.Nameserver.SignedIn -= new EventHandler<EventArgs>(Nameserver_SignedIn);
                     messenger.Nameserver.SignedIn += new EventHandler<EventArgs>(Nameserver_SignedIn);
+                    messenger.Nameserver.SignedOff -= new EventHandler<SignedOffEventArgs>(Nameserver_SignedOff);
                     messenger.Nameserver.SignedOff += new EventHandler<SignedOffEventArgs>(Nameserver_SignedOff);
+                    messenger.ConversationCreated -= new EventHandler<ConversationCreatedEventArgs>(messenger_ConversationCreated);
                     messenger.ConversationCreated += new EventHandler<ConversationCreatedEventArgs>(messenger_ConversationCreated);
                     messenger.Credentials = new MSNPSharp.Credentials(MonitoringProperties.MsnServer.AccountName, MonitoringProperties.MsnServer.Password);
                     messenger.Connect();
@@ -129,6 +141,8 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
 
         void Nameserver_TestSignedIn(object sender, EventArgs e)
         {  
+            // Taken off first, so only the test's own sign-in reports and disconnects.
+            messenger.Nameserver.SignedIn -= new EventHandler<EventArgs>(Nameserver_TestSignedIn);
             MessageBox.Show("Authentication passed.", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             // A test sign-in only checks the credentials and then disconnects.
             messenger.Disconnect();
