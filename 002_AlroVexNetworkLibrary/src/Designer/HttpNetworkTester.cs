@@ -51,6 +51,9 @@ namespace AlroVex.NetworkLibrary.Designer
             }
             catch (WebException ex)
             {
+                // An error status still comes with a response, which holds its connection until closed.
+                if (ex.Response != null)
+                    ex.Response.Close();
                 SetState(1, ex.Message);
             }
         }

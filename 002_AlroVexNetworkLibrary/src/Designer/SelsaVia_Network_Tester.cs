@@ -168,8 +168,11 @@ namespace AlroVex.NetworkLibrary.Designer {
 
 	void SaveStateToDatebase() {
 		MonitorLogDatabase mldb = new MonitorLogDatabase();
-		mldb.RecordTesterState( this );
-		mldb.CloseConnection();
+		try {
+			mldb.RecordTesterState( this );
+		} finally {
+			mldb.CloseConnection();
+		}
 	}
 
 	public void Restart() {
@@ -234,7 +237,7 @@ namespace AlroVex.NetworkLibrary.Designer {
 		    Enabled = CommonHelper.StrToBoolDef( xmlIn.GetAttribute( "Enabled" ), true );
 		    LastTestDate = DateTime.FromBinary( CommonHelper.StrToLongDef( xmlIn.GetAttribute( "LastTestDate" ), 0 ) );
 		    // Set directly, bypassing SetState, so no notification or log entry.
-		    state = CommonHelper.StrToIntDef( xmlIn.GetAttribute( "State" ), 0 );
+		    state = CommonHelper.StrToIntDef( xmlIn.GetAttribute( "State" ), STATUS_UNCHECKED );
 
 		    LoadAdditionalData( xmlIn );
 		} catch ( Exception ) {

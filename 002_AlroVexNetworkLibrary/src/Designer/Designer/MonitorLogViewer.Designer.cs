@@ -87,6 +87,8 @@ namespace AlroVex.NetworkLibrary.Designer.Designer
 			LogEntries = database.SelectDimension( startDateTimePicker.Value, endDateTimePicker.Value, 
 				(MonitorLogDatabase.FilterKind)filterKindComboBox.SelectedIndex, filterValueTextBox.Text );
 			logListView.VirtualListSize = LogEntries.Tables[0].Rows.Count;
+			// A size equal to the last one repaints nothing by itself, so the new rows are asked for here.
+			logListView.Invalidate();
 		}
 
 		private void logListView_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e)
