@@ -1,10 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
-using System.Windows.Forms;
 using AlroVex.DBTools;
 using Mono.Data.Sqlite;
 using Xunit;
