@@ -120,7 +120,7 @@ namespace AlroVex.Tests
             SoundMessageProcessor processor = new SoundMessageProcessor();
             DownAndUp(processor);
 
-            MethodInfo stream = typeof(SoundMessageProcessor).GetMethod("GetBuiltInScemeStream", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo stream = typeof(SoundMessageProcessor).GetMethod("GetBuiltInSchemeStream", BindingFlags.NonPublic | BindingFlags.Instance);
             foreach (SoundMessageProcessor.AudioScheme scheme in new[] { SoundMessageProcessor.AudioScheme.BuiltInScheme1, SoundMessageProcessor.AudioScheme.BuiltInScheme2 })
                 foreach (MessageKind kind in new[] { MessageKind.Alive, MessageKind.Dead })
                 {

@@ -320,11 +320,11 @@ namespace AlroVex.NetworkLibrary.Designer
             }
 
             //print the name
-            string print_name = GetPrintName();
-            SizeF sz = g.MeasureString(print_name, font);
+            string printName = GetPrintName();
+            SizeF sz = g.MeasureString(printName, font);
             // The text is centred under the icon. A 40 px wide name starts at loc.X + 16 - 20 =
             // loc.X - 4.
-            g.DrawString(print_name, font, SystemBrushes.WindowText, new PointF(loc.X + ITEM_HALFSIZE - sz.Width / 2, loc.Y + ITEM_SIZE));
+            g.DrawString(printName, font, SystemBrushes.WindowText, new PointF(loc.X + ITEM_HALFSIZE - sz.Width / 2, loc.Y + ITEM_SIZE));
         }
 
         //save the selected item to the file
@@ -393,21 +393,21 @@ namespace AlroVex.NetworkLibrary.Designer
                     {
                         // A missing or unparsable tester Kind falls back to id 30.
                         int id = CommonHelper.StrToIntDef(xmlIn.GetAttribute("Kind"), 30);
-                        NetworkTester k = NetworkTester.CreateNetworkTesterByID(id, this);
-                        k.LoadFromFile(xmlIn);
+                        NetworkTester tester = NetworkTester.CreateNetworkTesterByID(id, this);
+                        tester.LoadFromFile(xmlIn);
                     }
 
                     if (xmlIn.Name == "MessageProcessor")
                     {
                         int id = CommonHelper.StrToIntDef(xmlIn.GetAttribute("Kind"), 0);
-                        MessageProcessor k = MessageProcessor.CreateProcessorByID(id);
+                        MessageProcessor processor = MessageProcessor.CreateProcessorByID(id);
                         // An unknown processor id yields null and that node is skipped. The owner
                         // is set only after a successful load.
-                        if (k != null) 
+                        if (processor != null) 
                         {
-                            k.LoadFromFile(xmlIn);
-                            k.NetworkItem = this;
-                            MessageProcessors.Add(k);
+                            processor.LoadFromFile(xmlIn);
+                            processor.NetworkItem = this;
+                            MessageProcessors.Add(processor);
                         }
                     }
                 }

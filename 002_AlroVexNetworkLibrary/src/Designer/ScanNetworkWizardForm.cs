@@ -99,7 +99,7 @@ namespace AlroVex.NetworkLibrary.Designer
 			startAddressTextBox.Focus();
 		}
 
-		private void deleteButtonButton_Click(object sender, EventArgs e)
+		private void deleteItemButton_Click(object sender, EventArgs e)
 		{
 			if (foundedListView.SelectedIndices.Count > 0)
 			{
@@ -534,7 +534,7 @@ namespace AlroVex.NetworkLibrary.Designer
 			this.deleteItemButton.TabIndex = 7;
 			this.deleteItemButton.Text = "Delete";
 			this.deleteItemButton.UseVisualStyleBackColor = true;
-			this.deleteItemButton.Click += new EventHandler(this.deleteButtonButton_Click);
+			this.deleteItemButton.Click += new EventHandler(this.deleteItemButton_Click);
 			// 
 			// foundedListView
 			// 

@@ -163,10 +163,10 @@ namespace AlroVex.NetworkLibrary.Designer {
 
 		networkItem.NetworkTesterStateChanged( this );
 
-		SaveStateToDatebase();
+		SaveStateToDatabase();
 	}
 
-	void SaveStateToDatebase() {
+	void SaveStateToDatabase() {
 		MonitorLogDatabase mldb = new MonitorLogDatabase();
 		try {
 			mldb.RecordTesterState( this );

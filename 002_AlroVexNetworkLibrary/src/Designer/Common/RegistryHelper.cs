@@ -17,15 +17,15 @@ namespace AlroVex.NetworkLibrary.Designer.Common
         /// </summary>
         public static void AddToList(string sectionName, string value, int maxItems)
         {
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey swKey = hklm.CreateSubKey("Software");
-            RegistryKey selsaviaKey = swKey.CreateSubKey("SelsaVia Software Labs");
-            RegistryKey utKey = selsaviaKey.CreateSubKey("NetUtils");
-            RegistryKey phKey = utKey.CreateSubKey(sectionName);
+            RegistryKey currentUserKey = Registry.CurrentUser;
+            RegistryKey softwareKey = currentUserKey.CreateSubKey("Software");
+            RegistryKey selsaviaKey = softwareKey.CreateSubKey("SelsaVia Software Labs");
+            RegistryKey netUtilsKey = selsaviaKey.CreateSubKey("NetUtils");
+            RegistryKey sectionKey = netUtilsKey.CreateSubKey(sectionName);
 
             // The cast assumes the count was stored as a DWORD, which SetValue does for an int; it
             // is 0 when the value is missing.
-            int valuesCount = (int)phKey.GetValue(itemsNumber, 0);
+            int valuesCount = (int)sectionKey.GetValue(itemsNumber, 0);
 
             //если слишком много элементов - приходится сдвигать их
             if (valuesCount >= maxItems)
@@ -34,14 +34,14 @@ namespace AlroVex.NetworkLibrary.Designer.Common
                 // lost. For example, with 5 of 5, item2 goes to item1 and so on, and the new value
                 // takes item5. The count stays the same.
                 for(int i = 2; i <= valuesCount; i++)
-                    phKey.SetValue("item" + (i - 1).ToString(), (string)phKey.GetValue("item" + i.ToString(), ""));
-                phKey.SetValue("item" + valuesCount.ToString(), value);
+                    sectionKey.SetValue("item" + (i - 1).ToString(), (string)sectionKey.GetValue("item" + i.ToString(), ""));
+                sectionKey.SetValue("item" + valuesCount.ToString(), value);
             }
             else
             {
                 valuesCount++;
-                phKey.SetValue(itemsNumber, valuesCount);
-                phKey.SetValue("item" + valuesCount.ToString(), value);
+                sectionKey.SetValue(itemsNumber, valuesCount);
+                sectionKey.SetValue("item" + valuesCount.ToString(), value);
             }
         }
 
@@ -51,18 +51,18 @@ namespace AlroVex.NetworkLibrary.Designer.Common
         /// <param name="sectionName">Название секции в реестре</param>
         public static List<string> GetValuesList(string sectionName)
         {
-            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey currentUserKey = Registry.CurrentUser;
             // CreateSubKey opens the key or creates it if missing, so reading a section that was
             // never written gives an empty list.
-            RegistryKey swKey = hklm.CreateSubKey("Software");
-            RegistryKey selsaviaKey = swKey.CreateSubKey("SelsaVia Software Labs");
-            RegistryKey utKey = selsaviaKey.CreateSubKey("NetUtils");
-            RegistryKey phKey = utKey.CreateSubKey(sectionName);
+            RegistryKey softwareKey = currentUserKey.CreateSubKey("Software");
+            RegistryKey selsaviaKey = softwareKey.CreateSubKey("SelsaVia Software Labs");
+            RegistryKey netUtilsKey = selsaviaKey.CreateSubKey("NetUtils");
+            RegistryKey sectionKey = netUtilsKey.CreateSubKey(sectionName);
 
-            int valuesCount = (int)phKey.GetValue(itemsNumber, 0);
+            int valuesCount = (int)sectionKey.GetValue(itemsNumber, 0);
             List<string> values = new List<string>();
             for (int i = 1; i <= valuesCount; i++)
-                values.Add((string)phKey.GetValue("item" + i.ToString(), ""));
+                values.Add((string)sectionKey.GetValue("item" + i.ToString(), ""));
             return values;
         }
     }

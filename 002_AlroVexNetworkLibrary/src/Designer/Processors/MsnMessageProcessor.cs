@@ -29,7 +29,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
         /// invite the recipient.
         /// </summary>
         bool needProcess = false;
-        string currentmessage = "";
+        string currentMessage = "";
 
         public MsnMessageProcessor()
         {
@@ -75,15 +75,15 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             needProcess = true;
 
             if (messageKind == MessageKind.Alive)
-                currentmessage = ProcessTemplateString(AliveMessage);
+                currentMessage = ProcessTemplateString(AliveMessage);
             else
-                currentmessage = ProcessTemplateString(DeadMessage);
+                currentMessage = ProcessTemplateString(DeadMessage);
 
             try
             {
                 // This disconnects if the session belongs to another account, so the branch below
                 // signs in again with the configured credentials.
-                CheckCurrectConnection(MonitoringProperties.MsnServer.AccountName, MonitoringProperties.MsnServer.Password);
+                CheckCurrentConnection(MonitoringProperties.MsnServer.AccountName, MonitoringProperties.MsnServer.Password);
                 if (!messenger.Connected)
                 {
                     // As in TestAccount, each handler is attached once however often this signs in.
@@ -115,7 +115,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
         }
 
         //  check current MSN connection                
-        void CheckCurrectConnection(string name, string password)
+        void CheckCurrentConnection(string name, string password)
         {            
             if (!messenger.Connected) return;
             // This compares account names only, so a changed password is not picked up while
@@ -186,9 +186,9 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
 
         void Switchboard_ContactJoined(object sender, ContactEventArgs e)
         {
-            // This uses currentmessage at join time, so a later ProcessMessage call may already
+            // This uses currentMessage at join time, so a later ProcessMessage call may already
             // have replaced it.
-            TextMessage message = new TextMessage(currentmessage);
+            TextMessage message = new TextMessage(currentMessage);
             (sender as Conversation).SendTextMessage(message);
         }
 

@@ -60,7 +60,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
         /// Builds an embedded resource name such as "AlroVex.NetworkLibrary.Resources.Dead2.wav"
         /// from the event kind and the chosen built-in scheme.
         /// </summary>
-        private Stream GetBuiltInScemeStream(MessageKind messageKind)
+        private Stream GetBuiltInSchemeStream(MessageKind messageKind)
         {
             Assembly assembly = Assembly.GetAssembly(Type.GetType("AlroVex.NetworkLibrary.Designer.Processors.SoundMessageProcessor"));
             string resourceFilename = "";
@@ -111,7 +111,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
                         player.SoundLocation = DeadFilename;
                     break;
                 default:
-                    player.Stream = GetBuiltInScemeStream(messageKind);
+                    player.Stream = GetBuiltInSchemeStream(messageKind);
                     break;
             }
             player.Play();

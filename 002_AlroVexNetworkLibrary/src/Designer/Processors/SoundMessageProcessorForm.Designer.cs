@@ -39,7 +39,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             aliveKindComboBox.Left = 99;
             aliveKindComboBox.Top = 61;
             aliveKindComboBox.Width = 225;
-            aliveKindComboBox.SelectedIndexChanged += new EventHandler(soundSchemeСomboBox_SelectedIndexChanged);
+            aliveKindComboBox.SelectedIndexChanged += new EventHandler(soundSchemeComboBox_SelectedIndexChanged);
             aliveKindComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
             aliveTabPage.Controls.Add(aliveKindComboBox);
 
@@ -74,7 +74,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             deadKindComboBox.Top = 61;
             deadKindComboBox.Width = 225;
             deadKindComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            deadKindComboBox.SelectedIndexChanged += new EventHandler(soundSchemeСomboBox_SelectedIndexChanged);
+            deadKindComboBox.SelectedIndexChanged += new EventHandler(soundSchemeComboBox_SelectedIndexChanged);
             deadTabPage.Controls.Add(deadKindComboBox);
 
             Label deadFileNameLabel = new Label();
@@ -107,11 +107,11 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             deadKindComboBox.SelectedIndex = 0;
         }
 
-        private void soundSchemeСomboBox_SelectedIndexChanged(object sender, EventArgs e)
+        private void soundSchemeComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             bool state = false;
-            ComboBox comoboBox = (ComboBox)sender;
-            if (comoboBox.SelectedIndex == 0)
+            ComboBox comboBox = (ComboBox)sender;
+            if (comboBox.SelectedIndex == 0)
                 state = true;
 
 
