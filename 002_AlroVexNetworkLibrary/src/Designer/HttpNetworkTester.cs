@@ -106,7 +106,7 @@ namespace AlroVex.NetworkLibrary.Designer
 
             try
             {
-                Uri testUri = new Uri(form.TesterUrl);
+                new Uri(form.TesterUrl);
             }
             catch 
             {

@@ -128,7 +128,7 @@ namespace AlroVex.NetworkLibrary.Designer {
 
         public string StateString { get { return ( (State == STATUS_OK) ? "OK" : (State == STATUS_ERROR) ? "ERROR" : State == STATUS_UNCHECKED ? "UNCHECKED" : "UNKNOWN" ); } }
 
-        public TimeSpan Duration { get { TimeSpan d = duration; return d; } }
+        public TimeSpan Duration { get { return duration; } }
 
         bool enabled = true;
 

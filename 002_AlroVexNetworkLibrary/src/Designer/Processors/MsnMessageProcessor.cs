@@ -197,7 +197,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
         private void MessengerSendMessage()
         {
             // The conversation is handled through the ConversationCreated event.
-            Conversation newConversation = messenger.CreateConversation();
+            messenger.CreateConversation();
         }
 
         public override bool ShowEditDialogBox()

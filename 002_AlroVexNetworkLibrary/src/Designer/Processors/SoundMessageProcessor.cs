@@ -83,8 +83,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
             else
 				if(schemeKind == AudioScheme.BuiltInScheme2)
                 resourceFilename += "2";
-            Stream res = assembly.GetManifestResourceStream(resourceFilename + ".wav");
-            return res;
+            return assembly.GetManifestResourceStream(resourceFilename + ".wav");
         }
 
         /// <summary>
