@@ -25,15 +25,15 @@ namespace AlroVex.NetworkLibrary.Designer
             try
             {
                 connection.Open();
-                // A successful open is the whole test; state 0 is success and 1 is failure.
-                SetState(0, "OK");
+                // A successful open is the whole test.
+                SetState(TesterState.OK, "OK");
                 connection.Close();
             }
             catch (Exception ex)
             {
                 // Any failure, including an empty or malformed connection string, is recorded as
-                // state 1 with the exception text.
-                SetState(1, ex.Message);
+                // an error with the exception text.
+                SetState(TesterState.Error, ex.Message);
             }
         }
 

@@ -42,9 +42,9 @@ namespace AlroVex.NetworkLibrary.Designer
                 // request creation, leave this method.
                 HttpWebResponse response = (HttpWebResponse) request.GetResponse();
                 if(response.StatusCode == HttpStatusCode.OK)
-                    SetState(0, "OK");
+                    SetState(TesterState.OK, "OK");
                 else
-                    SetState(1, response.StatusCode.ToString() + " " + response.StatusDescription);
+                    SetState(TesterState.Error, response.StatusCode.ToString() + " " + response.StatusDescription);
 
 
                 response.Close();
@@ -54,7 +54,7 @@ namespace AlroVex.NetworkLibrary.Designer
                 // An error status still comes with a response, which holds its connection until closed.
                 if (ex.Response != null)
                     ex.Response.Close();
-                SetState(1, ex.Message);
+                SetState(TesterState.Error, ex.Message);
             }
         }
 

@@ -30,9 +30,9 @@ namespace AlroVex.NetworkLibrary.Designer
 			get {
 				switch (StatusCode)
 				{
-					case -1: return "Not checked";
-					case 0: return "OK";
-					case 1: return "Error";
+					case NetworkTester.STATUS_UNCHECKED: return "Not checked";
+					case NetworkTester.STATUS_OK: return "OK";
+					case NetworkTester.STATUS_ERROR: return "Error";
 					default: return "Unknown";
 				}
 			}

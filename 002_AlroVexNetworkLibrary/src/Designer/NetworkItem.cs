@@ -107,15 +107,15 @@ namespace AlroVex.NetworkLibrary.Designer
         {
             get
             {
-                int result = -1;
+                int result = NetworkTester.STATUS_UNCHECKED;
 
                 foreach (NetworkTester item in testers)
                 {
                     // An error returns at once. An OK result is kept but can still be overridden
                     // by a later error. With no testers the result stays -1.
-                    if (item.State == 0) result = item.State;
+                    if (item.State == NetworkTester.STATUS_OK) result = item.State;
 
-                    if (item.State == 1) return item.State;
+                    if (item.State == NetworkTester.STATUS_ERROR) return item.State;
                 }
 
                 return result;
@@ -133,7 +133,7 @@ namespace AlroVex.NetworkLibrary.Designer
                 foreach (NetworkTester item in testers)
                 {
                     // Each error description ends with "; ", for example "timeout; refused; ".
-                    if (item.State == 1) result += item.StatusDesc + "; ";
+                    if (item.State == NetworkTester.STATUS_ERROR) result += item.StatusDesc + "; ";
                 }
 
                 // "OK" is also returned when there are no testers, or when none has reported yet.
@@ -423,10 +423,10 @@ namespace AlroVex.NetworkLibrary.Designer
         {
             switch (State)
             {
-                case 0: return "OK";
-                case 1: return "ERROR";
+                case NetworkTester.STATUS_OK: return "OK";
+                case NetworkTester.STATUS_ERROR: return "ERROR";
                 // This is the value State returns when no tester has an OK or error result.
-                case -1: return "UNCHECKED";
+                case NetworkTester.STATUS_UNCHECKED: return "UNCHECKED";
                 default: return "UNKNOWN";
             }
         }
@@ -451,7 +451,7 @@ namespace AlroVex.NetworkLibrary.Designer
         {
             //let's notify all observers about a changed state
             // Each processor acts only on the changes it hooks.
-            MessageKind kind = tester.State == 0 ? MessageKind.Alive : MessageKind.Dead;
+            MessageKind kind = tester.State == NetworkTester.STATUS_OK ? MessageKind.Alive : MessageKind.Dead;
             ProcessMessages hook = kind == MessageKind.Alive ? ProcessMessages.HostAppear : ProcessMessages.HostDisappear;
             foreach (MessageProcessor proc in messageProcessors)
                 if (proc.HookMessages == hook || proc.HookMessages == ProcessMessages.All) proc.ProcessMessage(kind);
@@ -490,7 +490,7 @@ namespace AlroVex.NetworkLibrary.Designer
         {
             // Testers are checked in list order, so the earliest failing tester in the list is
             // reported.
-            foreach (NetworkTester item in testers) if (item.State == 1) return item.StatusDesc;
+            foreach (NetworkTester item in testers) if (item.State == NetworkTester.STATUS_ERROR) return item.StatusDesc;
             return "There is no error";
         }
             

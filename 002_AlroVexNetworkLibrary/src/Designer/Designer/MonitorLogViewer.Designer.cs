@@ -93,13 +93,13 @@ namespace AlroVex.NetworkLibrary.Designer.Designer
 
 		private void logListView_RetrieveVirtualItem(object sender, RetrieveVirtualItemEventArgs e)
 		{
-			e.Item = new ListViewItem( ((DateTime)LogEntries.Tables[0].Rows[e.ItemIndex][1]).ToShortDateString()
-				+ " " + ((DateTime)LogEntries.Tables[0].Rows[e.ItemIndex][1]).ToShortTimeString() );
-			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][2].ToString() );
-			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][4].ToString() );
-			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][5].ToString() );
-			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][6].ToString() );
-			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][3].ToString() );
+			e.Item = new ListViewItem( ((DateTime)LogEntries.Tables[0].Rows[e.ItemIndex][DATE_FIELD_INDEX]).ToShortDateString()
+				+ " " + ((DateTime)LogEntries.Tables[0].Rows[e.ItemIndex][DATE_FIELD_INDEX]).ToShortTimeString() );
+			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][STATUS_FIELD_INDEX].ToString() );
+			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][HOSTNAME_FIELD_INDEX].ToString() );
+			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][HOSTADDRESS_FIELD_INDEX].ToString() );
+			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][TESTERNAME_FIELD_INDEX].ToString() );
+			e.Item.SubItems.Add( LogEntries.Tables[0].Rows[e.ItemIndex][DESC_FIELD_INDEX].ToString() );
 		}
 
 		private void SaveLogParams()

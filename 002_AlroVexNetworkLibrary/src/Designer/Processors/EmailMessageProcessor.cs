@@ -141,8 +141,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
 
         public override int GetMessageProcessorKindId()
         {
-            // Kept distinct from LogMessageProcessor, which returns 1.
-            return 2;
+            return (int)MessageProcessors.EmailSender;
         }
 
         public override void SaveToFile(System.Xml.XmlTextWriter xmlOut)

@@ -108,7 +108,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
 
         public override int GetMessageProcessorKindId()
         {
-            return 1;
+            return (int)MessageProcessors.WindowsLogWriter;
         }
 
         public override void SaveToFile(System.Xml.XmlTextWriter xmlOut)

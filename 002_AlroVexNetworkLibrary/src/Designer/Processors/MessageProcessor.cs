@@ -72,10 +72,10 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
         {
             switch (id)
             {
-                case 0 : return new SoundMessageProcessor();
-                case 1 : return new LogMessageProcessor();
-                case 2 : return new EmailMessageProcessor();
-                case 3: return new MsnMessageProcessor();
+                case (int)MessageProcessors.SoundProcessor : return new SoundMessageProcessor();
+                case (int)MessageProcessors.WindowsLogWriter : return new LogMessageProcessor();
+                case (int)MessageProcessors.EmailSender : return new EmailMessageProcessor();
+                case (int)MessageProcessors.MsnSender: return new MsnMessageProcessor();
                 // An unknown id gives null, so callers must check the result.
                 default: return null;
             }

@@ -220,8 +220,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
 
         public override int GetMessageProcessorKindId()
         {
-            // This must match MessageProcessors.MsnSender and case 3 in CreateProcessorByID.
-            return 3;
+            return (int)MessageProcessors.MsnSender;
         }
 
         public override void SaveToFile(XmlTextWriter xmlOut)

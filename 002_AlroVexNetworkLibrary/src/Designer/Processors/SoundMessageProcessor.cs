@@ -138,7 +138,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
 
         public override int GetMessageProcessorKindId()
         {
-            return 0;
+            return (int)MessageProcessors.SoundProcessor;
         }
 
         /// <summary>

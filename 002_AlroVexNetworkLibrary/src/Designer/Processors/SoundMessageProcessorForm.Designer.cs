@@ -111,7 +111,7 @@ namespace AlroVex.NetworkLibrary.Designer.Processors
         {
             bool state = false;
             ComboBox comboBox = (ComboBox)sender;
-            if (comboBox.SelectedIndex == 0)
+            if (comboBox.SelectedIndex == (int)SoundMessageProcessor.AudioScheme.ExternalFile)
                 state = true;
 
 
