@@ -1,9 +1,7 @@
 using System;
-// Add
 using System.Xml;
 using System.Windows.Forms;
 using System.Net.Mail;
-// End Add
 
 namespace AlroVex.NetworkLibrary.Designer.Processors
 {

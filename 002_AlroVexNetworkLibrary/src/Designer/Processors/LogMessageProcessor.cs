@@ -1,8 +1,6 @@
 using System;
-// Add
 using System.Windows.Forms;
 using System.Diagnostics;
-// End Add
 
 namespace AlroVex.NetworkLibrary.Designer.Processors
 {
